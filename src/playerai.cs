@@ -320,9 +320,7 @@ else {
 Quaternion rotation = Quaternion.LookRotation(dest - transform.position);
 transform.rotation = Quaternion.Slerp(transform.rotation, rotation, Time.deltaTime * dampingLook);
  
-// Only the vertical term is scaled by Time.deltaTime. The horizontal step is patrolSpeed units per
-// frame, so a RunSpeed of 0.1 moves 0.1 units each frame.
-collisionFlags = character.Move((dir.normalized*patrolSpeed ) + new Vector3 (0, verticalSpeed, 0) * Time.deltaTime);		
+collisionFlags = character.Move((dir.normalized*patrolSpeed + new Vector3 (0, verticalSpeed, 0)) * Time.deltaTime);		
 	}
  
 	
