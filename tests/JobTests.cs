@@ -110,7 +110,8 @@ public class MainMenuTests : SceneTest {
 		Run("Menu Soundon");
 		Assert.True(AudioListener.pause);
 		Assert.Equal(1, PlayerPrefs.GetInt("sound"));
-		Assert.Equal("SoundOff", Panels.Append("SoundOn").Append("SoundOff").Last(p => Find(p).activeSelf));
+		Assert.False(Find("SoundOn").activeSelf);
+		Assert.True(Find("SoundOff").activeSelf);
 		AudioListener.pause = false;
 		Program.Start(1);
 		Assert.True(AudioListener.pause);
