@@ -114,7 +114,7 @@ namespace UnityEngine {
 		// "A/B/C" is a path from a root object; a plain name matches any active object.
 		public static GameObject Find(string name) {
 			var parts = name.Split('/', 2);
-			foreach (var o in Engine.objects.Where(o => o.name == parts[0] && o.activeInHierarchy).ToList()) {
+			foreach (var o in Engine.objects.Where(o => o.name == parts[0] && o.activeInHierarchy)) {
 				if (parts.Length == 1) return o;
 				var t = o.transform.parent == null ? o.transform.Find(parts[1]) : null;
 				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
