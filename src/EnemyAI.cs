@@ -3,9 +3,9 @@ using UnityEngine;
 public class EnemyAI : MonoBehaviour
 {
 	/// <summary>
-	/// Static, so every enemy shares this one health value.
+	/// This enemy's own health.
 	/// </summary>
-	public static float HEALTH = 100;
+	public float HEALTH = 100;
 	public GameObject Player;
 	RaycastHit hit;
 	public Transform RayPoint;

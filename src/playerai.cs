@@ -206,10 +206,10 @@ void Update () {
         // waypoint.
         currentWaypoint = Mathf.Clamp(currentWaypoint, 0, waypoint.Length - 1);
         closestIndex = findClosestPoint();
-        // Movement stops once the index equals closestIndex, and that happens on arrival at the
-        // neighbouring point. Walking up from 0 toward closestIndex 2, the enemy halts and fires
-        // from point 1.
-        if(currentWaypoint == closestIndex)
+        // The index is the point being walked to, so the enemy fires only once it has reached it.
+        Vector3 closest = waypoint[closestIndex].position;
+        closest.y = transform.position.y;
+        if(currentWaypoint == closestIndex && (closest - transform.position).magnitude < 0.5)
         {
 		  if(isPlayerinRange(fireRange) && SpawnerManager.GAMEOVER == false)
             {

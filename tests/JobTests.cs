@@ -16,7 +16,6 @@ public abstract class SceneTest {
 		File.WriteAllText(file, prefs);
 		Environment.SetEnvironmentVariable("PLAYERPREFS", file);
 		SpawnerManager.ATTACK = SpawnerManager.GAMEOVER = false;
-		EnemyAI.HEALTH = 100;
 		AudioListener.pause = Engine.quit = false;
 		AdsManager.Instance = new AdsManager();
 		Console.SetOut(output);
@@ -198,8 +197,8 @@ public class PlayerAITests : SceneTest {
 		Assert.Equal("run", Clip("Enemy"));
 		Assert.Equal(Enemy().RunSpeed, Enemy().patrolSpeed);
 		Run("wait 1");
-		// point3 is nearest; the enemy halts on reaching point2, before it.
-		Assert.Equal(3.5f, Find("Enemy").transform.position.x, 0.1f);
+		// point3 is nearest; the enemy runs on until it reaches it.
+		Assert.Equal(7.5f, Find("Enemy").transform.position.x, 0.1f);
 	}
 
 	[Fact]
@@ -215,14 +214,14 @@ public class PlayerAITests : SceneTest {
 	public void ATieBetweenWaypointsKeepsTheLowerOne() {
 		Start(2);
 		Run("move PlayerTarget 6 1 8", "wait 2");
-		Assert.Equal(0, Find("Enemy").transform.position.x, 0.1f);
+		Assert.Equal(3.5f, Find("Enemy").transform.position.x, 0.1f);
 	}
 
 	[Fact]
 	public void FiresAtThePlayerAndReloadsAfterTwentyOneShots() {
 		Start(2);
 		var target = Find("PlayerTarget").AddComponent<Target>();
-		Run("move PlayerTarget 8 1 8", "wait 1");
+		Run("move PlayerTarget 8 1 8", "wait 2");
 		Assert.Equal("attack", Clip("Enemy"));
 		var enemy = Find("Enemy").transform;
 		Assert.Equal(Quaternion.LookRotation(Find("PlayerTarget").transform.position - enemy.position), enemy.rotation);
@@ -282,13 +281,18 @@ public class EnemyAITests : SceneTest {
 	}
 
 	[Fact]
-	public void DamageLowersTheSharedHealthAndAHitAfterItIsGonePlaysTheDeathClip() {
+	public void DamageLowersItsOwnHealthAndAHitAfterItIsGonePlaysTheDeathClip() {
 		Start(2);
 		for (int i = 0; i < 5; i++) Run("shoot AimingSoldier");
-		Assert.Equal(0, EnemyAI.HEALTH);
+		Assert.Equal(0, Find("AimingSoldier").GetComponent<EnemyAI>().HEALTH);
 		Assert.Null(Clip("AimingSoldier"));
 		Run("shoot AimingSoldier");
 		Assert.Equal("Fire_squat", Clip("AimingSoldier"));
+		// The soldier of a level played again is another enemy, with health of its own.
+		Program.Start(2);
+		Run("shoot AimingSoldier");
+		Assert.Equal(80, Find("AimingSoldier").GetComponent<EnemyAI>().HEALTH);
+		Assert.Null(Clip("AimingSoldier"));
 	}
 }
 
