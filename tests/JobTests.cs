@@ -153,8 +153,14 @@ public class MainMenuTests : SceneTest {
 		Start(1, "LevelFinished=3");
 		Run("wait 0.1");
 		Assert.DoesNotContain("Ad: banner", Lines());
-		Run("Menu CanvasButtons no");
-		Assert.Contains("Ad: banner", Lines());
+		// Each command leaves one panel showing; the mode panel alone asks for no banner.
+		foreach (var (command, banner) in new[] { ("CanvasButtons back", false), ("CanvasButtons Mode1", true), ("CanvasButtons back", false), ("CanvasButtons Mode2", true),
+				("CanvasButtons back", false), ("CanvasButtons back2main", true), ("CanvasButtons quit", true), ("CanvasButtons no", true), ("CanvasButtons play", false), ("Selection1 1", true) }) {
+			AdsManager.Instance = new AdsManager();
+			var before = Lines().Length;
+			Run("Menu " + command);
+			Assert.Equal(banner, Lines().Skip(before - 1).Contains("Ad: banner"));
+		}
 	}
 }
 
