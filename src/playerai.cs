@@ -409,7 +409,7 @@ void Hit(RaycastHit hit){
   {
    dead = true;
  
-   GameObject DeathRagdollInstance = Instantiate(ragdoll, transform.position, transform.rotation) as GameObject;
+   Instantiate(ragdoll, transform.position, transform.rotation);
    // The object is destroyed after 4 seconds, and OnDestroy then counts the kill.
    gameObject.SetActive(false);
    Destroy(gameObject, 4);
@@ -418,7 +418,7 @@ void Hit(RaycastHit hit){
 }
 
 void PlaceRagdoll() {
-GameObject DeathRagdollInstance = Instantiate(ragdoll, transform.position, transform.rotation) as GameObject;
+Instantiate(ragdoll, transform.position, transform.rotation);
  
 }
 
