@@ -284,7 +284,7 @@ dest.y = transform.position.y;
 Vector3 dir = dest - transform.position;
 //if the enemy is close enough to the waypoint it has reached it
 if (dir.magnitude < 0.5) {
-//stop moving and play idlioe animation
+//stop moving and play idle animation
 animation.Play(idleAnim.name);
         // A curTime of 0 means no wait is running. AttackPlayer uses the same field as its shot
         // timer.
